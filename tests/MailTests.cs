@@ -11,7 +11,8 @@ namespace IMHelper.Tests
     /// </summary>
     public class MailTests
     {
-        private readonly string subject = "IMHelperTest " + Guid.NewGuid().ToString("N");
+        // Braces, as a Guid writes them, are sent as they stand.
+        private readonly string subject = "IMHelperTest " + Guid.NewGuid().ToString("B");
 
         private string SendEmail(params string[] options)
         {
@@ -80,10 +81,12 @@ namespace IMHelper.Tests
             }
         }
 
-        [Fact]
-        public void SendEmailWithABadFromAddressSendsNothing()
+        [Theory]
+        [InlineData("not an address")]
+        [InlineData("from@example.test", "-k", "/no/such/template.html")]
+        public void SendEmailThatFailsSendsNothingAndPrintsFalse(string from, params string[] options)
         {
-            SendEmail("-f", "not an address", "-t", "to@example.test", "-m", "Hello");
+            Assert.Equal("False", SendEmail(new[] { "-f", from, "-t", "to@example.test", "-m", "Hello" }.Concat(options).ToArray()));
 
             Assert.Null(Received());
         }

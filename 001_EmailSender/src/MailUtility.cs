@@ -64,7 +64,7 @@ namespace EmailSender
             catch (Exception ex)
             {
                 Debug.WriteLine(string.Format("Error occurred while reading template file: {0}", ex));
-                return ex.Message;
+                throw;
             }
         }
 
@@ -156,7 +156,7 @@ namespace EmailSender
                                 mailMessage.Bcc.Add(emailData);
                         }
 
-                        mailMessage.Subject = string.Format(EmailSubject);
+                        mailMessage.Subject = EmailSubject;
                         smtp.Send(mailMessage);
                         return "Email Successfully Sent";
                     }

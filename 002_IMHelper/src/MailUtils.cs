@@ -33,8 +33,7 @@ namespace IMHelper
                 {
                     // map arguments object to model using automapper
                     var mailUtility = mapper.Map<ParseMailArgs, MailUtility>(argsToMap);
-                    mailUtility.SendEmail();
-                    return true;
+                    return mailUtility.SendEmail() == "Email Successfully Sent";
                 }
                 else
                     return false;
