@@ -49,12 +49,12 @@ namespace EmailSender
         {
             try
             {
-                Assembly thisExe = System.Reflection.Assembly.GetExecutingAssembly();
-                Stream file = thisExe.GetManifestResourceStream("EmailSender.EmailTemplate.html");
+                Assembly thisAssembly = Assembly.GetExecutingAssembly();
+                Stream embeddedTemplate = thisAssembly.GetManifestResourceStream("EmailSender.EmailTemplate.html");
                 
                 TextReader txtReader = (!string.IsNullOrEmpty(MessageTemplatePath))
                             ? new StreamReader(MessageTemplatePath)
-                            : ((file != null) ? new StreamReader(file) : new StreamReader(string.Empty));
+                            : ((embeddedTemplate != null) ? new StreamReader(embeddedTemplate) : new StreamReader(string.Empty));
 
                 string message = txtReader.ReadToEnd();
                 // The reader is closed before returning so the template file is not left locked.
@@ -135,24 +135,23 @@ namespace EmailSender
                         mailMessage.Body = ReadHtmlData();
                         mailMessage.From = new MailAddress(FromEmailAddress);
 
-                        // The separator is the semicolon, despite the variable name.
-                        char[] commaDelimiter = new[] { ';' };
+                        char[] addressDelimiter = new[] { ';' };
 
                         if (ToEmailAddress != null)
                         {
-                            foreach (string emailData in ToEmailAddress.Split(commaDelimiter, StringSplitOptions.RemoveEmptyEntries))
+                            foreach (string emailData in ToEmailAddress.Split(addressDelimiter, StringSplitOptions.RemoveEmptyEntries))
                                 mailMessage.To.Add(emailData);
                         }
 
                         if (!string.IsNullOrEmpty(CCEmailAddress))
                         {
-                            foreach (string emailData in CCEmailAddress.Split(commaDelimiter, StringSplitOptions.RemoveEmptyEntries))
+                            foreach (string emailData in CCEmailAddress.Split(addressDelimiter, StringSplitOptions.RemoveEmptyEntries))
                                 mailMessage.CC.Add(emailData);
                         }
 
                         if (!string.IsNullOrEmpty(BCCEmailAddress))
                         {
-                            foreach (string emailData in BCCEmailAddress.Split(commaDelimiter, StringSplitOptions.RemoveEmptyEntries))
+                            foreach (string emailData in BCCEmailAddress.Split(addressDelimiter, StringSplitOptions.RemoveEmptyEntries))
                                 mailMessage.Bcc.Add(emailData);
                         }
 

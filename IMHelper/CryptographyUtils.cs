@@ -17,12 +17,12 @@ namespace IMHelper
         /// <returns></returns>
         public static string GetCertificates()
         {
-            X509Store st = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+            X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
             try
             {
 
-                st.Open(OpenFlags.ReadOnly);
-                X509Certificate2Collection certcol = st.Certificates;
+                store.Open(OpenFlags.ReadOnly);
+                X509Certificate2Collection certcol = store.Certificates;
 
                 if (certcol == null || certcol.Count == 0)
                     return null;
@@ -47,7 +47,7 @@ namespace IMHelper
             }
             finally
             {
-                st.Close();
+                store.Close();
             }
         }
 
@@ -118,12 +118,12 @@ namespace IMHelper
         public static string EncryptTextCurrentMachine(string input)
         {
             // Entropy value for the text. Scope it as the local machine only.
-            byte[] key = Encoding.UTF8.GetBytes("ENTROPY_PLACEHOLDER");
+            byte[] entropy = Encoding.UTF8.GetBytes("ENTROPY_PLACEHOLDER");
             if (string.IsNullOrEmpty(input))
                 return string.Empty;
 
 
-            byte[] protectedData = ProtectedData.Protect(Encoding.Unicode.GetBytes(input), key, DataProtectionScope.LocalMachine);
+            byte[] protectedData = ProtectedData.Protect(Encoding.Unicode.GetBytes(input), entropy, DataProtectionScope.LocalMachine);
             return Convert.ToBase64String(protectedData);
         }
 
@@ -162,11 +162,11 @@ namespace IMHelper
 
             // Encrypt the content.
             EnvelopedCms envMessage = new EnvelopedCms(contentToEncrypt);
-            CmsRecipient recip1 = new CmsRecipient(certificate);
+            CmsRecipient recipient = new CmsRecipient(certificate);
 
 
             // Encrypt the CMS/PKCS #7 message for the specified recipient.
-            envMessage.Encrypt(recip1);
+            envMessage.Encrypt(recipient);
 
             // Encode the encrypted CMS/PKCS #7 message.
             byte[] encodedEnvelopedCms = envMessage.Encode();
