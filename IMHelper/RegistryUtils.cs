@@ -75,21 +75,20 @@ namespace IMHelper
                 }
                 key.Close();
             }
-            var appRegistryResponse = JsonConvert.SerializeObject(registryResponse);
-            return appRegistryResponse;
+            return JsonConvert.SerializeObject(registryResponse);
         }
 
         /// <summary>
         /// Compares the version.
         /// </summary>
         /// <param name="version">The version.</param>
-        /// <returns>true if the version is matach with minimum required version</returns>
+        /// <returns>true if the version is at least the minimum required version</returns>
         public static bool CompareVersion(string version, string appName)
         {
-            string minimumRequriedVersion = appName == CM ? CM_VERSION : ME_VERSION;
-            Version baseLocationVersion = new Version(minimumRequriedVersion);
-            Version sorcePathlocalVersion = new Version(version);
-            return sorcePathlocalVersion.CompareTo(baseLocationVersion) >= 0;
+            string minimumRequiredVersion = appName == CM ? CM_VERSION : ME_VERSION;
+            Version minimumVersion = new Version(minimumRequiredVersion);
+            Version installedVersion = new Version(version);
+            return installedVersion.CompareTo(minimumVersion) >= 0;
         }
 
         /// <summary>
